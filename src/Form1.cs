@@ -3169,7 +3169,7 @@ namespace vsnotepad
             this.FormBorderStyle = FormBorderStyle.None;
             //
             //
-            string pfmr = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string pfmr = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             pfmr = pfmr + "\\";
             chm = pfmr;
             //
@@ -3192,7 +3192,7 @@ namespace vsnotepad
             }
           
             VsGraph.VsCloseDisplay();
-            Application.Exit();
+            BeginInvoke(new MethodInvoker(Close));
             //
             //
         }
