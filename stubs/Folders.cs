@@ -1,29 +1,22 @@
-// Stands in for the device's free-space call: the figures of the mounted volume that holds the
-// path, found as the longest mount point that the path starts with.
-using System;
-using System.IO;
+// Stands in for the device's free-space call: the figures of the volume that holds the path, from
+// statvfs(3) (on 64-bit Linux, a struct of eleven 8-byte fields and six ints).
+using System.Runtime.InteropServices;
 
 namespace vsnotepad
 {
     public class Folders
     {
+        [DllImport("libc", SetLastError = true)]
+        static extern int statvfs(string path, ulong[] buf);
+
         public static void GetDiskFreeSpaceEx(string path, ref ulong freeBytesAvailable, ref ulong totalNumberOfBytes, ref ulong totalNumberOfFreeBytes)
         {
-            string full = Path.GetFullPath(path.Replace('\\', '/'));
-            DriveInfo volume = null;
-            int longest = -1;
-            foreach (DriveInfo drive in DriveInfo.GetDrives())
-            {
-                string root = drive.RootDirectory.FullName.TrimEnd('/') + "/";
-                if ((full + "/").StartsWith(root) && root.Length > longest)
-                {
-                    volume = drive;
-                    longest = root.Length;
-                }
-            }
-            freeBytesAvailable = (ulong)volume.AvailableFreeSpace;
-            totalNumberOfBytes = (ulong)volume.TotalSize;
-            totalNumberOfFreeBytes = (ulong)volume.TotalFreeSpace;
+            ulong[] vfs = new ulong[14];
+            if (statvfs(path.Replace('\\', '/'), vfs) != 0)
+                return;
+            freeBytesAvailable = vfs[4] * vfs[1];
+            totalNumberOfBytes = vfs[2] * vfs[1];
+            totalNumberOfFreeBytes = vfs[3] * vfs[1];
         }
     }
 }
