@@ -301,12 +301,12 @@ namespace vsnotepad
             // While mousemove is true, the loop skips button tests until the release.
             mousemove = true;
             mouseoff = false;
-            // On a landscape screen (wider than 240 and under 240 high), the touch is turned into
+            // On a landscape screen (wider than 240 and at most 240 high), the touch is turned into
             // the 240 by 320 portrait layout used everywhere. A touch at (300, 50) becomes mx 190,
             // my 300.
             if (Screen.PrimaryScreen.WorkingArea.Width > 240)
             {
-                if (Screen.PrimaryScreen.WorkingArea.Height < 240)
+                if (Screen.PrimaryScreen.WorkingArea.Height <= 240)
                 {
                     my = e.X;
                     mx = 240 - e.Y;
@@ -327,7 +327,7 @@ namespace vsnotepad
             mousedown = true;
             if (Screen.PrimaryScreen.WorkingArea.Width > 240)
             {
-                if (Screen.PrimaryScreen.WorkingArea.Height < 240)
+                if (Screen.PrimaryScreen.WorkingArea.Height <= 240)
                 {
                     my = e.X;
                     mx = 240 - e.Y;
@@ -348,7 +348,7 @@ namespace vsnotepad
             mouseoff = true;
             if (Screen.PrimaryScreen.WorkingArea.Width > 240)
             {
-                if (Screen.PrimaryScreen.WorkingArea.Height < 240)
+                if (Screen.PrimaryScreen.WorkingArea.Height <= 240)
                 {
                     my = e.X;
                     mx = 240 - e.Y;

@@ -221,7 +221,7 @@ namespace vsnotepad
         public static void VsOpenDisplay(Form form, int mode, int rate)
         {
             Rectangle area = Screen.PrimaryScreen.WorkingArea;
-            turned = area.Width > 240 && area.Height < 240;
+            turned = area.Width > 240 && area.Height <= 240;
             form.WindowState = FormWindowState.Normal;
             form.Bounds = Screen.PrimaryScreen.Bounds;
             form.Show();
