@@ -623,8 +623,8 @@ namespace vsnotepad
         private void Calculator_CheckPoint(string sc)
         {
             string t = "";
-            // This only sets CalcFlagPoint and never clears it; callers do that. It uses the class
-            // field i.
+            // CalcFlagPoint tells whether sc holds a point. It uses the class field i.
+            CalcFlagPoint = 0;
             for (i = 0; i < sc.Length; i++)
             {
                 t = sc.Substring(i, 1);
@@ -1274,6 +1274,7 @@ namespace vsnotepad
             }
             // Data[10] is the undo snapshot. Refreshing it on every page change keeps undo from
             // bringing back content from the previous page.
+            VsGraph.VsRawToBuffer(Data[0]);
             VsGraph.VsCaptureBuffer(Data[10]);
         }
         void showdialogue_intro()
@@ -1771,6 +1772,7 @@ namespace vsnotepad
                 VsGraph.VsCaptureBuffer(Data[0]);
             }
             // The undo snapshot starts as the first page shown.
+            VsGraph.VsRawToBuffer(Data[0]);
             VsGraph.VsCaptureBuffer(Data[10]);
             //
             //
@@ -2530,10 +2532,7 @@ namespace vsnotepad
                                         {
                                             if (CalculatorString == ".......") {CalcFlagN = 0; CalcFlag = 0; CalcFlagPoint = 0; CalculatorString = "0";}
                                             CalculatorResult = Convert.ToDouble(CalculatorString, nfi);
-                                            // Negation also copies the value into
-                                            // CalculatorString2, replacing a stored left operand.
                                             CalculatorString = Convert.ToString(-CalculatorResult, nfi);
-                                            CalculatorString2 = CalculatorString;
 
                                         }
                                         if (t == 20)
@@ -3002,7 +3001,7 @@ namespace vsnotepad
 
             }
             // Highlights the key under the finger; CalculatorTouch values -1 and -2 match no key.
-            for (int b = 1; b < (20 + 1); b++)
+            for (int b = 0; b < (20 + 1); b++)
             {
                 if (CalculatorTouch == b)
                 {
@@ -3062,10 +3061,9 @@ namespace vsnotepad
             if (Power_Low == 1)
             {
                 // Power_Blink advances by the number of thresholds crossed, 1 to 4 per frame. The
-                // warning shows while the counter is below 60, and the cycle restarts at exactly
-                // 120. Each step size divides 120, so while the step stays the same the counter
-                // lands on 120. Example: two thresholds give a 60-frame cycle, shown for 30
-                // frames.
+                // warning shows while the counter is below 60, and the cycle restarts once it
+                // reaches 120, also when a new step passes over it. Example: two thresholds give
+                // a 60-frame cycle, shown for 30 frames.
                 if (Power_Low_30 == 1)
                     Power_Blink++;
                 if (Power_Low_20 == 1)
@@ -3076,7 +3074,7 @@ namespace vsnotepad
                     Power_Blink++;
                 if (Power_Blink < 60)
                     VsGraph.VsSpriteAlphaChannel(Data[12], 240 - 90, 274 + 1 - squared_y);
-                if (Power_Blink == 120)
+                if (Power_Blink >= 120)
                     Power_Blink = 0;
             }			
             //
