@@ -141,7 +141,7 @@ def outline(w, h):
 def entries():
     e = {0: box(24, 28, 0xFD20), 1: colour_panel(), 2: Sprite(1, 1), 3: Sprite(240, 320, WHITE, 255), 4: glyph('/', 4, 8)}
     for d in range(10):
-        e[14 - d] = glyph(str(d), 7, 8)
+        e[14 - d] = glyph(str(d), 6, 8)
         e[32 - d] = glyph(str(d), 5, 7, WHITE)
         e[44 - d] = glyph(str(d), 7, 13)
     intro = [(75, 202, 110, 212), (115, 202, 160, 212), (105, 228, 126, 240)]

@@ -1,13 +1,21 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace Tests
 {
     public class JobTests
     {
-        const int White = 0xFFFF, Black = 0, Red = 63488, Grey = 0xC618, Cyan = 0x07FF;
+        const int White = 0xFFFF, Black = 0, Red = 63488, Grey = 0xC618, Cyan = 0x07FF, Purple = 0x8010, Dialog = 0xBDFF;
+
+        static string Counter(Notepad pad, int squared_y = 0)
+        {
+            Shot s = pad.Shot();
+            return s.Digits(96, 288 - squared_y, 6, 8, 9, 2) + "/" + s.Digits(116, 288 - squared_y, 6, 8, 9, 2);
+        }
 
         [Fact]
         public void StartFillsTheScreenAndASecondStartReturnsAtOnce()
@@ -61,6 +69,214 @@ namespace Tests
                 Assert.Equal(Black, pad.Page(1, 120, 100));
                 Assert.Equal(White, pad.Page(1, 120, 120));
                 Assert.Equal(new[] { "1", "1", "0" }, pad.Info().Take(3));
+            }
+        }
+    
+        [Fact]
+        public void FreehandStampsTheBrushInTheColourAndAStillFingerLeavesADot()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                pad.Tap(17, 20);
+                pad.Tap(112, 7);
+                pad.Drag(40, 80, 200, 80);
+                pad.Tap(17, 8);
+                pad.Tap(156, 7);
+                pad.Drag(40, 150, 200, 150);
+                pad.Tap(86, 7);
+                pad.Tap(120, 220);
+                pad.Exit();
+                Assert.Equal(Red, pad.Page(1, 120, 80));
+                Assert.Equal(White, pad.Page(1, 120, 90));
+                Assert.NotEqual(White, pad.Page(1, 120, 150));
+                Assert.NotEqual(Black, pad.Page(1, 120, 150));
+                Assert.Equal(Black, pad.Page(1, 120, 220));
+                Assert.Equal(White, pad.Page(1, 120, 226));
+            }
+        }
+
+        [Fact]
+        public void ShapesKeepOnlyTheLastPreview()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                pad.Tap(86, 20);
+                pad.Drag(40, 60, 120, 140, 200, 60);
+                pad.Tap(99, 20);
+                pad.Drag(180, 110, 150, 110);
+                pad.Tap(112, 20);
+                pad.Drag(30, 170, 90, 230);
+                pad.Tap(125, 20);
+                pad.Drag(110, 250, 220, 250);
+                pad.Tap(138, 20);
+                pad.Drag(140, 180, 220, 230);
+                pad.Exit();
+                Assert.Equal(Black, pad.Page(1, 120, 60));
+                Assert.Equal(White, pad.Page(1, 120, 64));
+                Assert.Equal(White, pad.Page(1, 80, 100));
+                Assert.Equal(Black, pad.Page(1, 183, 143));
+                Assert.Equal(White, pad.Page(1, 180, 110));
+                Assert.Equal(Black, pad.Page(1, 60, 170));
+                Assert.Equal(Black, pad.Page(1, 30, 200));
+                Assert.Equal(White, pad.Page(1, 60, 200));
+                Assert.Equal(Black, pad.Page(1, 165, 254));
+                Assert.Equal(White, pad.Page(1, 165, 258));
+                Assert.Equal(Black, pad.Page(1, 180, 184));
+                Assert.Equal(White, pad.Page(1, 180, 205));
+            }
+        }
+
+        [Fact]
+        public void EraserRestoresTheBackground()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                pad.Drag(40, 120, 200, 120);
+                pad.Tap(162, 21);
+                pad.Drag(120, 100, 120, 140);
+                pad.Exit();
+                Assert.Equal(White, pad.Page(1, 120, 120));
+                Assert.Equal(White, pad.Page(1, 127, 120));
+                Assert.Equal(Black, pad.Page(1, 100, 120));
+            }
+        }
+
+        [Fact]
+        public void UndoRestoresThePageBeforeTheLastStroke()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                pad.Drag(40, 100, 200, 100);
+                pad.Drag(40, 150, 200, 150);
+                pad.Tap(204, 8);
+                Shot s = pad.Shot();
+                Assert.Equal(Black, s.At(120, 100));
+                Assert.Equal(White, s.At(120, 150));
+            }
+        }
+
+        [Fact]
+        public void UndoAfterAPageIsLoadedKeepsThatPage()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                pad.Drag(40, 100, 200, 100);
+                pad.Tap(220, 300);
+                pad.Drag(40, 200, 200, 200);
+                pad.Tap(18, 300);
+                pad.Tap(204, 8);
+                Shot s = pad.Shot();
+                Assert.Equal(Black, s.At(120, 100));
+                Assert.Equal(White, s.At(120, 200));
+                pad.Exit();
+                pad.Start();
+                pad.Tap(204, 8);
+                Assert.Equal(Black, pad.Shot().At(120, 100));
+            }
+        }
+
+        [Fact]
+        public void ColourPanelPicksAColourThatStrokesAndTheSwatchToolUse()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                pad.Tap(51, 38);
+                Thread.Sleep(600);
+                pad.Tap(40, 83);
+                Assert.Equal(Purple, pad.Shot().At(35, 131));
+                pad.Drag(100, 150, 200, 150);
+                pad.Tap(51, 132);
+                Thread.Sleep(600);
+                Assert.Equal(White, pad.Shot().At(40, 83));
+                pad.Tap(17, 20);
+                pad.Tap(15, 40);
+                pad.Drag(100, 200, 200, 200);
+                pad.Exit();
+                Assert.Equal(Purple, pad.Page(1, 150, 150));
+                Assert.Equal(Purple, pad.Page(1, 150, 200));
+            }
+        }
+
+        [Fact]
+        public void PagesTurnWithTheButtonsAndTheArrowKeys()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                pad.Drag(40, 100, 200, 100);
+                pad.Tap(220, 300);
+                Assert.Equal("02/02", Counter(pad));
+                Assert.Equal(Black, pad.Page(1, 120, 100));
+                Assert.Equal(White, pad.Shot().At(120, 100));
+                pad.Drag(40, 150, 200, 150);
+                pad.Tap(18, 300);
+                pad.Tap(18, 300);
+                Assert.Equal("01/02", Counter(pad));
+                Assert.Equal(Black, pad.Shot().At(120, 100));
+                pad.Key("Right");
+                Assert.Equal("02/02", Counter(pad));
+                Assert.Equal(Black, pad.Shot().At(120, 150));
+                pad.Key("Left");
+                Assert.Equal("01/02", Counter(pad));
+                pad.Exit();
+                string[] info = pad.Info();
+                Assert.Equal(new[] { "1", "2" }, info.Take(2));
+                Assert.Equal(new[] { "1", "1" }, info.Skip(4).Take(2));
+                Assert.Equal(new[] { "1", "2" }, info.Skip(104).Take(2));
+            }
+        }
+
+        [Fact]
+        public void DeleteAsksAndYesDropsThePageWhoseFileIsReused()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                pad.Drag(40, 100, 200, 100);
+                pad.Tap(220, 300);
+                pad.Drag(40, 150, 200, 150);
+                pad.Tap(220, 300);
+                pad.Drag(40, 200, 200, 200);
+                pad.Tap(18, 300);
+                pad.Tap(62, 300);
+                Assert.Equal(Dialog, pad.Shot().At(5, 100));
+                pad.Tap(160, 190);
+                Assert.Equal("02/03", Counter(pad));
+                Assert.True(File.Exists(Path.Combine(pad.Folder, "page2.dat")));
+                pad.Tap(62, 300);
+                pad.Tap(65, 190);
+                Assert.Equal("02/02", Counter(pad));
+                Assert.False(File.Exists(Path.Combine(pad.Folder, "page2.dat")));
+                Assert.Equal(Black, pad.Shot().At(120, 200));
+                pad.Tap(220, 300);
+                Assert.Equal("03/03", Counter(pad));
+                pad.Exit();
+                Assert.Equal(new[] { "1", "3", "2" }, pad.Info().Skip(104).Take(3));
+            }
+        }
+
+        [Fact]
+        public void LowSpaceShowsTheMemoryWarningAndAddsNoPage()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "vsnotepad-small-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Process.Start("mount", "-t tmpfs -o size=3m tmpfs " + folder).WaitForExit();
+            try
+            {
+                using (Notepad pad = new Notepad(folder: folder).Start())
+                {
+                    pad.Tap(220, 300);
+                    Assert.Equal(Dialog, pad.Shot().At(5, 100));
+                    pad.Tap(115, 234);
+                    Assert.Equal(White, pad.Shot().At(5, 100));
+                    Assert.Equal("01/01", Counter(pad));
+                    pad.Exit();
+                    Assert.Equal(new[] { "1", "1" }, pad.Info().Take(2));
+                    Assert.False(File.Exists(Path.Combine(folder, "page2.dat")));
+                }
+            }
+            finally
+            {
+                Process.Start("umount", folder).WaitForExit();
+                Directory.Delete(folder, true);
             }
         }
     }
