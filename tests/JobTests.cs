@@ -279,5 +279,175 @@ namespace Tests
                 Directory.Delete(folder, true);
             }
         }
+    
+        static readonly int[] cx1 = { 7, 7, 28, 49, 7, 28, 49, 7, 28, 49, 28, 49, 70, 91, 70, 91, 70, 91, 70, 91, 6 };
+        static readonly int[] cy1 = { 116, 91, 91, 91, 66, 66, 66, 40, 40, 40, 116, 116, 116, 116, 40, 40, 66, 66, 91, 91, 15 };
+        const string CalcKeys = "0123456789. +=/<*%-~C";
+
+        /// <summary>Taps C and then the keys (~ is the sign key, &lt; the back key) on the
+        /// calculator in its first corner, and returns its display.</summary>
+        static int[] Display(Notepad pad, string keys)
+        {
+            foreach (char c in "C" + keys)
+                pad.Tap(130 + cx1[CalcKeys.IndexOf(c)], 142 + cy1[CalcKeys.IndexOf(c)]);
+            return pad.Shot().Box(140, 147, 232, 170);
+        }
+
+        [Fact]
+        public void CalculatorChainsKeysLeftToRight()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                pad.Tap(164, 300);
+                Assert.Equal(Display(pad, "30"), Display(pad, "12+3*2="));
+                Assert.Equal(Display(pad, "1"), Display(pad, "9-4/5="));
+                Assert.Equal(Display(pad, "220"), Display(pad, "200+10%="));
+                Assert.Equal(Display(pad, "0-5="), Display(pad, "5~"));
+                Assert.Equal(Display(pad, "12"), Display(pad, "123<"));
+                Display(pad, "7/0=");
+                Shot s = pad.Shot();
+                Assert.Equal(Black, s.At(222, 164));
+                Assert.Equal(White, s.At(222, 156));
+                Assert.Equal(White, Display(pad, "123456789")[(166 - 147) * 93 + 215 - 140]);
+                Assert.Equal(Black, Display(pad, "1234567890")[(166 - 147) * 93 + 215 - 140]);
+                pad.Drag(150, 150, 220, 150);
+                pad.Tap(228, 141);
+                Assert.Equal(White, pad.Shot().At(185, 150));
+            }
+        }
+
+        [Fact]
+        public void CalculatorSignKeepsThePendingOperandAndBackFreesThePoint()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                pad.Tap(164, 300);
+                Assert.Equal(Display(pad, "8"), Display(pad, "5-3~="));
+                Assert.Equal(Display(pad, "1."), Display(pad, "1.5.<<."));
+            }
+        }
+
+        [Fact]
+        public void CalculatorButtonMovesItRoundTheCorners()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                foreach (int[] corner in new[] { new[] { 120, 132 }, new[] { 0, 132 }, new[] { 0, 38 }, new[] { 120, 38 } })
+                {
+                    pad.Tap(164, 300);
+                    Assert.Equal(Grey, pad.Shot().At(corner[0] + 100, corner[1] + 5));
+                }
+            }
+        }
+
+        [Fact]
+        public void ClockShowsTheHourAndMinute()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                DateTime before = DateTime.Now;
+                Shot s = pad.Shot();
+                string shown = s.Digits(191, 23, 5, 7, 6, 2) + ":" + s.Digits(205, 23, 5, 7, 6, 2);
+                Assert.Contains(shown, new[] { before.ToString("HH:mm"), DateTime.Now.ToString("HH:mm") });
+            }
+        }
+
+        /// <summary>How often the battery warning turns on or off in four seconds; -1 if it never shows.</summary>
+        static int Blinks(Notepad pad, string battery, int percent)
+        {
+            File.WriteAllText(Path.Combine(battery, "capacity"), percent + "\n");
+            Thread.Sleep(5500);
+            int changes = 0, shown = 0;
+            bool last = false;
+            for (DateTime end = DateTime.Now.AddSeconds(4); DateTime.Now < end; )
+            {
+                bool on = pad.Shot().At(170, 281) == Red;
+                changes += on != last ? 1 : 0;
+                shown += on ? 1 : 0;
+                last = on;
+            }
+            return shown == 0 ? -1 : changes;
+        }
+
+        [Fact]
+        public void LowBatteryWarningBlinksFasterAsTheBatteryDrains()
+        {
+            using (Notepad pad = new Notepad())
+            {
+                string battery = Directory.CreateDirectory(Path.Combine(pad.Folder, "power", "BAT0")).FullName;
+                File.WriteAllText(Path.Combine(battery, "type"), "Battery\n");
+                pad.Env["VSNOTEPAD_POWER_SUPPLY"] = Path.Combine(pad.Folder, "power");
+                pad.Start();
+                Assert.Equal(-1, Blinks(pad, battery, 50));
+                int slow = Blinks(pad, battery, 25);
+                Assert.True(slow >= 2, "no blink at 25 %");
+                Assert.True(Blinks(pad, battery, 3) > slow, "not faster at 3 %");
+                Assert.True(Blinks(pad, battery, 7) >= 2, "no blink at 7 %");
+            }
+        }
+
+        [Fact]
+        public void PressedButtonsAndCalculatorKeysAreHighlighted()
+        {
+            using (Notepad pad = new Notepad().Start())
+            {
+                int plain = pad.Shot().At(164, 300);
+                pad.Press(164, 300);
+                Assert.NotEqual(plain, pad.Shot().At(164, 300));
+                pad.Release();
+                Assert.Equal(plain, pad.Shot().At(164, 300));
+                foreach (char key in "50")
+                {
+                    int x = 130 + cx1[key - '0'], y = 142 + cy1[key - '0'];
+                    pad.Press(x, y);
+                    Assert.NotEqual(White, pad.Shot().At(x, y));
+                    pad.Release();
+                    Assert.Equal(White, pad.Shot().At(x, y));
+                }
+            }
+        }
+
+        [Fact]
+        public void PagesLanguageAndDrawingsOutlastARestart()
+        {
+            using (Notepad pad = new Notepad().Start(passIntro: false))
+            {
+                pad.Tap(130, 207);
+                pad.Tap(115, 234);
+                pad.Drag(40, 100, 200, 100);
+                pad.Tap(220, 300);
+                pad.Drag(40, 150, 200, 150);
+                pad.Exit();
+                pad.Start(passIntro: false);
+                Assert.Equal("02/02", Counter(pad));
+                Assert.Equal(Black, pad.Shot().At(120, 150));
+                pad.Tap(18, 300);
+                Assert.Equal(Black, pad.Shot().At(120, 100));
+                pad.Exit();
+                Assert.Equal(new[] { "1", "2", "1" }, pad.Info().Take(3));
+            }
+        }
+
+        [Fact]
+        public void LandscapeScreenTurnsTouchesAndTheFrame()
+        {
+            using (Notepad pad = new Notepad(320, 240).Start())
+            {
+                Assert.Equal(Cyan, pad.Shot().At(230, 310));
+                pad.Tap(220, 300);
+                Assert.Equal("02/02", Counter(pad));
+            }
+        }
+
+        [Fact]
+        public void SquareScreenMovesTheBottomBarUp()
+        {
+            using (Notepad pad = new Notepad(240, 240).Start())
+            {
+                Assert.Equal(Cyan, pad.Shot().At(230, 230));
+                pad.Tap(220, 220);
+                Assert.Equal("02/02", Counter(pad, 80));
+            }
+        }
     }
 }

@@ -16,7 +16,6 @@ namespace Tests
 {
     public sealed class Notepad : IDisposable
     {
-        static int displays = 70 + Process.GetCurrentProcess().Id % 100 * 10;
         public readonly string Folder;
         public readonly Dictionary<string, string> Env = new Dictionary<string, string>();
         readonly string display;
@@ -31,12 +30,9 @@ namespace Tests
             string bin = AppDomain.CurrentDomain.BaseDirectory;
             foreach (string f in new[] { "vsnotepad.exe", "alldata.vsd" })
                 File.Copy(Path.Combine(bin, f), Path.Combine(Folder, f), true);
-            int n = Interlocked.Increment(ref displays);
-            display = ":" + n;
-            turned = width > 240 && height < 240;
-            xvfb = Run("Xvfb", display + " -screen 0 " + width + "x" + height + "x24 -br -nolisten tcp");
-            for (int i = 0; i < 100 && !File.Exists("/tmp/.X11-unix/X" + n); i++)
-                Thread.Sleep(50);
+            turned = width > 240 && height <= 240;
+            xvfb = Run("Xvfb", "-displayfd 1 -screen 0 " + width + "x" + height + "x24 -br -nolisten tcp");
+            display = ":" + xvfb.StandardOutput.ReadLine();
         }
 
         Process Run(string file, string args)
@@ -66,7 +62,7 @@ namespace Tests
         {
             bool intro = !File.Exists(Path.Combine(Folder, "info.vsd"));
             App = Launch();
-            for (int i = 0; i < 200 && Shot().At(0, 0) == 0; i++)
+            for (int i = 0; i < 200 && Shot().At(1, 1) == 0; i++)
                 Thread.Sleep(50);
             Thread.Sleep(500);
             if (intro && passIntro)
@@ -145,12 +141,10 @@ namespace Tests
 
         public void Dispose()
         {
-            foreach (Process p in new[] { App, xvfb })
-                if (p != null && !p.HasExited)
-                {
-                    p.Kill();
-                    p.WaitForExit();
-                }
+            if (App != null && !App.HasExited)
+                App.Kill();
+            Process.Start("kill", xvfb.Id.ToString()).WaitForExit();
+            xvfb.WaitForExit();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
     }
