@@ -20,7 +20,7 @@ namespace vsnotepad
         public MutexEx(bool initiallyOwned, string name, ref bool createdNew)
         {
             fd = open(Path.Combine(Path.GetTempPath(), name + ".lock"), O_RDWR | O_CREAT, 438);
-            createdNew = fd >= 0 && (!initiallyOwned || flock(fd, LOCK_EX | LOCK_NB) == 0);
+            createdNew = fd >= 0 && flock(fd, LOCK_EX | LOCK_NB) == 0;
         }
     }
 }
