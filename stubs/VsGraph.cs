@@ -45,6 +45,7 @@ namespace vsnotepad
         static bool turned;
         static readonly NoHover noHover = new NoHover();
         static DateTime lastFrame = DateTime.MinValue;
+        static readonly int[] rgb = new int[W * H];
 
         static IntPtr Add(Sprite s)
         {
@@ -245,7 +246,6 @@ namespace vsnotepad
         /// point (ex, ey) shows frame point (240 - ey, ex), and paces frames to FrameMs.</summary>
         public static void VsBufferToScreen()
         {
-            int[] rgb = new int[W * H];
             for (int y = 0; y < H; y++)
                 for (int x = 0; x < W; x++)
                 {
