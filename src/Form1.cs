@@ -1561,13 +1561,15 @@ namespace vsnotepad
             error1 = 1;
 
             // Free space is measured before the save. Under 2,048,000 bytes, the warning dialog
-            // runs and the file just written for the current page is deleted. Setting error1 to 0
-            // tells the caller not to add a page.
+            // runs and a file just written for the current page is deleted; the page stays marked
+            // changed, so a later save writes it again. Setting error1 to 0 tells the caller not
+            // to add a page.
             if (TotalNumberOfFreeBytes < 2048000)
             {
                 error1 = 0;
                 showdialogue_memory();
-                File.Delete(chm + npage);
+                if (SaveChange == 1)
+                    File.Delete(chm + npage);
             }
             //
         }
@@ -2356,6 +2358,7 @@ namespace vsnotepad
                         {
                             mxz = mx;
                             myz = my;
+                            CalculatorTouch = -1;
                             if (mouseoff == true && CalcTouchOver == false)
                             {
                                 mx = (-1);
@@ -2375,7 +2378,6 @@ namespace vsnotepad
                             {
 
                                 CalcTouchOver = false;
-                                CalculatorTouch = -1;
                             }
                             mx = mxz;
                             my = myz;
@@ -2493,12 +2495,12 @@ namespace vsnotepad
                                         {
                                             if (CalculatorString == ".......") { CalcFlagN = 0; CalcFlag = 0; CalcFlagPoint = 0; CalculatorString = "0"; }
                                             // Backspace removes one character; removing the last
-                                            // one shows "0".
+                                            // digit shows "0".
                                             if (CalculatorString.Length - 1 > -1)
                                             {
                                                 CalculatorString = CalculatorString.Remove(CalculatorString.Length - 1, 1);
                                             }
-                                            if (CalculatorString == "")
+                                            if (CalculatorString == "" || CalculatorString == "-")
                                             {
                                                 CalculatorString = "0";
                                             }
@@ -2524,7 +2526,7 @@ namespace vsnotepad
                                             // add, 10, percent gives 20, and equals then gives
                                             // 220.
                                             CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) * (Convert.ToDouble(CalculatorString, nfi) / 100);
-                                            CalculatorString = Convert.ToString(CalculatorResult, nfi);
+                                            CalculatorString = CalculatorResult.ToString("0.##############################", nfi);
                                             CalcFlagN = 1;
 
                                         }
@@ -2532,7 +2534,7 @@ namespace vsnotepad
                                         {
                                             if (CalculatorString == ".......") {CalcFlagN = 0; CalcFlag = 0; CalcFlagPoint = 0; CalculatorString = "0";}
                                             CalculatorResult = Convert.ToDouble(CalculatorString, nfi);
-                                            CalculatorString = Convert.ToString(-CalculatorResult, nfi);
+                                            CalculatorString = (-CalculatorResult).ToString("0.##############################", nfi);
 
                                         }
                                         if (t == 20)
@@ -2837,12 +2839,12 @@ namespace vsnotepad
             {
                 case 1:
                     CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) + Convert.ToDouble(CalculatorString, nfi);
-                    CalculatorString = Convert.ToString(CalculatorResult, nfi);
+                    CalculatorString = CalculatorResult.ToString("0.##############################", nfi);
                     CalcFlagN = 1;
                     break;
                 case 2:
                     CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) - Convert.ToDouble(CalculatorString, nfi);
-                    CalculatorString = Convert.ToString(CalculatorResult, nfi);
+                    CalculatorString = CalculatorResult.ToString("0.##############################", nfi);
                     CalcFlagN = 1;
                     break;
                 case 3:
@@ -2855,13 +2857,13 @@ namespace vsnotepad
                     else
                     {
                         CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) / Convert.ToDouble(CalculatorString, nfi);
-                        CalculatorString = Convert.ToString(CalculatorResult, nfi);
+                        CalculatorString = CalculatorResult.ToString("0.##############################", nfi);
                         CalcFlagN = 1;
                     }
                     break;
                 case 4:
                     CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) * Convert.ToDouble(CalculatorString, nfi);
-                    CalculatorString = Convert.ToString(CalculatorResult, nfi);
+                    CalculatorString = CalculatorResult.ToString("0.##############################", nfi);
                     CalcFlagN = 1;
                     break;
                 case 5:

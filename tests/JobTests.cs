@@ -263,6 +263,8 @@ namespace Tests
             {
                 using (Notepad pad = new Notepad(folder: folder).Start())
                 {
+                    pad.Drag(40, 100, 200, 100);
+                    pad.Tap(18, 300);
                     pad.Tap(220, 300);
                     Assert.Equal(Dialog, pad.Shot().At(5, 100));
                     pad.Tap(115, 234);
@@ -271,6 +273,7 @@ namespace Tests
                     pad.Exit();
                     Assert.Equal(new[] { "1", "1" }, pad.Info().Take(2));
                     Assert.False(File.Exists(Path.Combine(folder, "page2.dat")));
+                    Assert.Equal(Black, pad.Page(1, 120, 100));
                 }
             }
             finally
@@ -310,6 +313,10 @@ namespace Tests
                 Assert.Equal(White, s.At(222, 156));
                 Assert.Equal(White, Display(pad, "123456789")[(166 - 147) * 93 + 215 - 140]);
                 Assert.Equal(Black, Display(pad, "1234567890")[(166 - 147) * 93 + 215 - 140]);
+                Assert.Equal(Display(pad, ".000001"), Display(pad, ".00001/10="));
+                int[] one = Display(pad, "1");
+                pad.Drag(60, 250, 158, 233);
+                Assert.Equal(one, pad.Shot().Box(140, 147, 232, 170));
                 pad.Drag(150, 150, 220, 150);
                 pad.Tap(228, 141);
                 Assert.Equal(White, pad.Shot().At(185, 150));
@@ -324,6 +331,7 @@ namespace Tests
                 pad.Tap(164, 300);
                 Assert.Equal(Display(pad, "8"), Display(pad, "5-3~="));
                 Assert.Equal(Display(pad, "1."), Display(pad, "1.5.<<."));
+                Assert.Equal(Display(pad, "9"), Display(pad, "9-5~<="));
             }
         }
 
