@@ -83,6 +83,9 @@ namespace vsnotepad
         /// whatever the device culture. Show_Numbers_Calc draws only digits, "-" and ".".
         /// </summary>
         NumberFormatInfo nfi = new CultureInfo("en-US", false).NumberFormat;
+        // Results are printed with 15 significant digits but never in exponent notation, which
+        // Show_Numbers_Calc could not draw.
+        const string CalcFormat = "0.##############################";
         int CalculatorPos = 0;
         /// <summary>
         /// -1 means no key, -2 means a release that did not start over the calculator, and any
@@ -2526,7 +2529,7 @@ namespace vsnotepad
                                             // add, 10, percent gives 20, and equals then gives
                                             // 220.
                                             CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) * (Convert.ToDouble(CalculatorString, nfi) / 100);
-                                            CalculatorString = CalculatorResult.ToString("0.##############################", nfi);
+                                            CalculatorString = CalculatorResult.ToString(CalcFormat, nfi);
                                             CalcFlagN = 1;
 
                                         }
@@ -2534,7 +2537,7 @@ namespace vsnotepad
                                         {
                                             if (CalculatorString == ".......") {CalcFlagN = 0; CalcFlag = 0; CalcFlagPoint = 0; CalculatorString = "0";}
                                             CalculatorResult = Convert.ToDouble(CalculatorString, nfi);
-                                            CalculatorString = (-CalculatorResult).ToString("0.##############################", nfi);
+                                            CalculatorString = (-CalculatorResult).ToString(CalcFormat, nfi);
 
                                         }
                                         if (t == 20)
@@ -2839,12 +2842,12 @@ namespace vsnotepad
             {
                 case 1:
                     CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) + Convert.ToDouble(CalculatorString, nfi);
-                    CalculatorString = CalculatorResult.ToString("0.##############################", nfi);
+                    CalculatorString = CalculatorResult.ToString(CalcFormat, nfi);
                     CalcFlagN = 1;
                     break;
                 case 2:
                     CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) - Convert.ToDouble(CalculatorString, nfi);
-                    CalculatorString = CalculatorResult.ToString("0.##############################", nfi);
+                    CalculatorString = CalculatorResult.ToString(CalcFormat, nfi);
                     CalcFlagN = 1;
                     break;
                 case 3:
@@ -2857,13 +2860,13 @@ namespace vsnotepad
                     else
                     {
                         CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) / Convert.ToDouble(CalculatorString, nfi);
-                        CalculatorString = CalculatorResult.ToString("0.##############################", nfi);
+                        CalculatorString = CalculatorResult.ToString(CalcFormat, nfi);
                         CalcFlagN = 1;
                     }
                     break;
                 case 4:
                     CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) * Convert.ToDouble(CalculatorString, nfi);
-                    CalculatorString = CalculatorResult.ToString("0.##############################", nfi);
+                    CalculatorString = CalculatorResult.ToString(CalcFormat, nfi);
                     CalcFlagN = 1;
                     break;
                 case 5:
