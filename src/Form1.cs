@@ -395,9 +395,7 @@ namespace vsnotepad
                 xx = 239;
             if (yy > 320)
                 yy = 319;
-            int Coul;
-            Coul = VsGraph.VsGetPixelFromSprite(Data[1], xx, yy);
-            VsGraph.VsPutPixel(xx, yy, Coul);
+            VsGraph.VsPutPixel(xx, yy, VsGraph.VsGetPixelFromSprite(Data[1], xx, yy));
         }
         public void Erase(int xx, int yy)
         {
@@ -1615,8 +1613,7 @@ namespace vsnotepad
         //
         private void notepad()
         {
-            VsInput m_Input = null;		// Visual Studio Input object
-            m_Input = new VsInput();
+            VsInput m_Input = new VsInput();		// the hardware keys
             m_Input.RegisterAllHardwareKeys();
 
             //
@@ -1697,10 +1694,8 @@ namespace vsnotepad
             timer1.Enabled = true;
             timer2.Enabled = true;
             //
-            int pxo = Screen.PrimaryScreen.WorkingArea.Width;
-            int pyo = Screen.PrimaryScreen.WorkingArea.Height;
             //
-            if ((pxo < (241)) && (pyo < (241)))
+            if ((Screen.PrimaryScreen.WorkingArea.Width < 241) && (Screen.PrimaryScreen.WorkingArea.Height < 241))
                 squared_y = 80;
 
             VsGraph.VsSprite(Data[1], 0, 0);
@@ -3172,22 +3167,19 @@ namespace vsnotepad
             this.FormBorderStyle = FormBorderStyle.None;
             //
             //
-            string pfmr = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            pfmr = pfmr + "\\";
-            chm = pfmr;
+            chm = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
             //
             VsGraph.VsLoadVsd(chm + "alldata.vsd");
             //
             if (soft_Loaded == 0)
             {
                 // Initialisation de la VsGraph
-                VsInput m_Input = null;		// Visual Studio Input object
                 // The whole program runs inside this Load handler. notepad returns only when exit
                 // is tapped; the display is then closed and the application ends.
                 VsGraph.VsOpenDisplay(this, 1, 120);
                 vbuf = VsGraph.GetBuffer();			// Get the GDI display buffer
                 //
-                m_Input = new VsInput();
+                VsInput m_Input = new VsInput();		// the hardware keys
                 m_Input.RegisterAllHardwareKeys();
                 //
                 notepad();
