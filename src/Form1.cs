@@ -1864,8 +1864,8 @@ namespace vsnotepad
                 //
                 VsGraph.VsRawToBuffer(Data[0]);
                 xon = 0;
-                // Hardware key 39 acts like tapping the next button.
-                if (m_Input.KeyPressed(39))
+                // The right arrow key acts like tapping the next button.
+                if (m_Input.KeyPressed((int)Keys.Right))
                     xon = 1;
                 x1 = 204;
                 y1 = 274 - squared_y;
@@ -1968,8 +1968,8 @@ namespace vsnotepad
                 x2 = 36;
                 y2 = 320 - squared_y;
                 xon = 0;
-                // Hardware key 37 acts like tapping the previous button.
-                if (m_Input.KeyPressed(37))
+                // The left arrow key acts like tapping the previous button.
+                if (m_Input.KeyPressed((int)Keys.Left))
                     xon = 1;
               
                 if (mousemove == false && i_exit == 0)
