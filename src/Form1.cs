@@ -665,11 +665,11 @@ namespace vsnotepad
         private void Show_Numbers_Calc(string sc, int x, int y)
         {
             string t = "";
-            int x_ = 0;
-            int x2_ = 0;
-            int y_ = 0;
-            int t_ = 0;
-            x_ = 0;
+            int glyphWidth = 0;
+            int totalWidth = 0;
+            int glyphDrop = 0;
+            int pen = 0;
+            glyphWidth = 0;
             x += 2;
             Calculator_CheckPointString(sc);
             sc = CalculatorStringScreen;
@@ -678,122 +678,122 @@ namespace vsnotepad
             for (i = 0; i < sc.Length; i++)
             {
                 t = sc.Substring(i, 1);
-                y_ = 0;
+                glyphDrop = 0;
                 if (t == "0")
                 {
-                    number = 0; x_ = 8;
+                    number = 0; glyphWidth = 8;
                 }
                 if (t == "1")
                 {
-                    number = 1; x_ = 8;
+                    number = 1; glyphWidth = 8;
                 }
                 if (t == "2")
                 {
-                    number = 2; x_ = 8;
+                    number = 2; glyphWidth = 8;
                 }
                 if (t == "3")
                 {
-                    number = 3; x_ = 8;
+                    number = 3; glyphWidth = 8;
                 }
                 if (t == "4")
                 {
-                    number = 4; x_ = 8;
+                    number = 4; glyphWidth = 8;
                 }
                 if (t == "5")
                 {
-                    number = 5; x_ = 8;
+                    number = 5; glyphWidth = 8;
                 }
                 if (t == "6")
                 {
-                    number = 6; x_ = 8;
+                    number = 6; glyphWidth = 8;
                 }
                 if (t == "7")
                 {
-                    number = 7; x_ = 8;
+                    number = 7; glyphWidth = 8;
                 }
                 if (t == "8")
                 {
-                    number = 8; x_ = 8;
+                    number = 8; glyphWidth = 8;
                 }
                 if (t == "9")
                 {
-                    number = 9; x_ = 8;
+                    number = 9; glyphWidth = 8;
                 }
                 if (t == "-")
                 {
-                    number = 10; x_ = 8;
+                    number = 10; glyphWidth = 8;
                 }
                 // The point sprite is narrower and is drawn 11 pixels lower.
                 if (t == ".")
                 {
-                    number = 11; x_ = 3; y_ = 11;
+                    number = 11; glyphWidth = 3; glyphDrop = 11;
                 }
-                x2_ = x2_ + x_;
+                totalWidth = totalWidth + glyphWidth;
             }
-            x_ = 0;
+            glyphWidth = 0;
             for (i = 0; i < sc.Length; i++)
             {
                 t = sc.Substring(i, 1);
-                y_ = 0;
+                glyphDrop = 0;
                 if (t == "0")
                 {
-                    number = 0; x_ = 8;
+                    number = 0; glyphWidth = 8;
                 }
                 if (t == "1")
                 {
-                    number = 1; x_ = 8;
+                    number = 1; glyphWidth = 8;
                 }
                 if (t == "2")
                 {
-                    number = 2; x_ = 8;
+                    number = 2; glyphWidth = 8;
                 }
                 if (t == "3")
                 {
-                    number = 3; x_ = 8;
+                    number = 3; glyphWidth = 8;
                 }
                 if (t == "4")
                 {
-                    number = 4; x_ = 8;
+                    number = 4; glyphWidth = 8;
                 }
                 if (t == "5")
                 {
-                    number = 5; x_ = 8;
+                    number = 5; glyphWidth = 8;
                 }
                 if (t == "6")
                 {
-                    number = 6; x_ = 8;
+                    number = 6; glyphWidth = 8;
                 }
                 if (t == "7")
                 {
-                    number = 7; x_ = 8;
+                    number = 7; glyphWidth = 8;
                 }
                 if (t == "8")
                 {
-                    number = 8; x_ = 8;
+                    number = 8; glyphWidth = 8;
                 }
                 if (t == "9")
                 {
-                    number = 9; x_ = 8;
+                    number = 9; glyphWidth = 8;
                 }
                 if (t == "-")
                 {
-                    number = 10; x_ = 8;
+                    number = 10; glyphWidth = 8;
                 }
                 if (t == ".")
                 {
-                    number = 11; x_ = 3; y_ = 11;
+                    number = 11; glyphWidth = 3; glyphDrop = 11;
                 }
-                VsGraph.VsSpriteAlphaChannel(Data[(20) + number], (x + t_) - x2_, y + y_);
-                t_ = t_ + x_;
+                VsGraph.VsSpriteAlphaChannel(Data[(20) + number], (x + pen) - totalWidth, y + glyphDrop);
+                pen = pen + glyphWidth;
             }
             // For more than 9 characters, three marks are drawn near the right end, 7, 12 and 17
             // pixels back.
             if (sc.Length > 9)
-                VsGraph.VsSpriteAlphaChannel(Data[30], (x + t_) - x2_ - 7, y + 8);
+                VsGraph.VsSpriteAlphaChannel(Data[30], (x + pen) - totalWidth - 7, y + 8);
             if (sc.Length > 9)
-                VsGraph.VsSpriteAlphaChannel(Data[30], (x + t_) - x2_ - 12, y + 8);
+                VsGraph.VsSpriteAlphaChannel(Data[30], (x + pen) - totalWidth - 12, y + 8);
             if (sc.Length > 9)
-                VsGraph.VsSpriteAlphaChannel(Data[30], (x + t_) - x2_ - 17, y + 8);
+                VsGraph.VsSpriteAlphaChannel(Data[30], (x + pen) - totalWidth - 17, y + 8);
         }
 
         //
