@@ -1516,13 +1516,13 @@ namespace vsnotepad
         //
         private void SaveDataInfo()
         {
-            string pfmr = chm + "info.vsd";
+            string infoFile = chm + "info.vsd";
             // This only rewrites an info.vsd that already exists; notepad creates it on first run.
             // The layout is current page, total pages, language, 100 xpage values, then 100 xnpage
             // values: 203 lines, read back at start in this order.
-            if (File.Exists(pfmr))
+            if (File.Exists(infoFile))
             {
-                using (sw = File.CreateText(pfmr))
+                using (sw = File.CreateText(infoFile))
                 {
                     sw.WriteLine(CurrentPage);
                     sw.WriteLine(TotalPage);
@@ -1711,13 +1711,13 @@ namespace vsnotepad
             }
             xpage[1] = 1;
             xnpage[1] = 1;
-            string pfmr = chm + "info.vsd";
+            string infoFile = chm + "info.vsd";
             SoftLanguage = 0;
-            if (!File.Exists(pfmr))
+            if (!File.Exists(infoFile))
             {
                 showdialogue_intro();
 
-                using (sw = File.CreateText(pfmr))
+                using (sw = File.CreateText(infoFile))
                 {
                     sw.WriteLine(CurrentPage);
                     sw.WriteLine(TotalPage);
@@ -1736,7 +1736,7 @@ namespace vsnotepad
 
             // Convert.ToInt32 returns 0 for a missing line (null) and throws FormatException for a
             // non-numeric one.
-            using (StreamReader sr = File.OpenText(pfmr))
+            using (StreamReader sr = File.OpenText(infoFile))
             {
                 string line1;
 
@@ -1816,7 +1816,7 @@ namespace vsnotepad
                 //
                 //
                 //
-                int xon = 0;
+                int arrowKey = 0;
                 
                 //
                 // Affichage_Stylet Stylet virtuel
@@ -1863,10 +1863,10 @@ namespace vsnotepad
 
                 //
                 VsGraph.VsRawToBuffer(Data[0]);
-                xon = 0;
+                arrowKey = 0;
                 // The right arrow key acts like tapping the next button.
                 if (m_Input.KeyPressed((int)Keys.Right))
-                    xon = 1;
+                    arrowKey = 1;
                 x1 = 204;
                 y1 = 274 - squared_y;
                 x2 = 240;
@@ -1880,7 +1880,7 @@ namespace vsnotepad
                         mx = (-1);
                         my = (-1);
                     }
-                    if ((mx >= x1 && mx <= x2 && my >= y1 && my <= y2) || xon == 1)
+                    if ((mx >= x1 && mx <= x2 && my >= y1 && my <= y2) || arrowKey == 1)
                     {
 
                         nextover = true;
@@ -1967,10 +1967,10 @@ namespace vsnotepad
                 y1 = 274 - squared_y;
                 x2 = 36;
                 y2 = 320 - squared_y;
-                xon = 0;
+                arrowKey = 0;
                 // The left arrow key acts like tapping the previous button.
                 if (m_Input.KeyPressed((int)Keys.Left))
-                    xon = 1;
+                    arrowKey = 1;
               
                 if (mousemove == false && i_exit == 0)
                 {
@@ -1981,7 +1981,7 @@ namespace vsnotepad
                         mx = (-1);
                         my = (-1);
                     }
-                    if ((mx >= x1 && mx <= x2 && my >= y1 && my <= y2) || xon == 1)
+                    if ((mx >= x1 && mx <= x2 && my >= y1 && my <= y2) || arrowKey == 1)
                     {
 
                         prevover = true;
@@ -2187,7 +2187,7 @@ namespace vsnotepad
                         CurrentColor = 6;
                         mem_mx = mx;
                         mem_my = my;
-                        goto coupa;
+                        goto endOfFrame;
                     }
                     mx = mxz;
                     my = myz;
@@ -2753,7 +2753,7 @@ namespace vsnotepad
                     }
                     jumper = 0;
                 }
-            coupa:
+            endOfFrame:
                 if (mousedown == true)
                 {
                     mx2 = mx;
