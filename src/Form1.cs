@@ -18,7 +18,7 @@ namespace vsnotepad
         // X, Y, Timer
         // mx, my         = X and Y coordinate of mouse.
         //
-        int error1 = 0;
+        int enoughSpace = 0;
         string chm = "";
         int mousedraw = 0;
         PowerStatus.SYSTEM_POWER_STATUS_EX status = new PowerStatus.SYSTEM_POWER_STATUS_EX();
@@ -113,7 +113,7 @@ namespace vsnotepad
         int i = 0;
         int t = 0;
         int mousestop = 0;
-        bool ReturnBool = false;
+        bool DeleteConfirmed = false;
         //
         // Bool
         protected bool CalcTouchOver = false;
@@ -197,7 +197,7 @@ namespace vsnotepad
         /// <summary>
         /// 1 while the finger is over the calculator. It blocks line and circleSym8 for that frame.
         /// </summary>
-        int jumper = 0;
+        int overCalculator = 0;
         int showfps = 0;
         /// <summary>
         /// The name of the current page's file. PageChange sets it before every save, load or
@@ -437,7 +437,7 @@ namespace vsnotepad
         /// </summary>
         public void circleSym8(int xCenter, int yCenter, int radius)
         {
-            if (jumper == 1) return;
+            if (overCalculator == 1) return;
             int x, y;
             int r2 = radius * radius;
 
@@ -497,7 +497,7 @@ namespace vsnotepad
             int numpixels;
             int deltax = 0;
             int deltay = 0;
-            if (jumper == 1) return;
+            if (overCalculator == 1) return;
             int dx, dy, sx, sy;
             //
             //
@@ -1413,7 +1413,7 @@ namespace vsnotepad
                         if (mouseoff == true)
                         {
                             m_done = true;
-                            ReturnBool = true;
+                            DeleteConfirmed = true;
                         }
                     }
                 }
@@ -1428,7 +1428,7 @@ namespace vsnotepad
                         if (mouseoff == true)
                         {
                             m_done = true;
-                            ReturnBool = false;
+                            DeleteConfirmed = false;
                         }
                     }
                 }
@@ -1559,15 +1559,15 @@ namespace vsnotepad
 
 
             SavePage();
-            error1 = 1;
+            enoughSpace = 1;
 
             // Free space is measured before the save. Under 2,048,000 bytes, the warning dialog
             // runs and a file just written for the current page is deleted; the page stays marked
-            // changed, so a later save writes it again. Setting error1 to 0 tells the caller not
-            // to add a page.
+            // changed, so a later save writes it again. Setting enoughSpace to 0 tells the caller
+            // not to add a page.
             if (TotalNumberOfFreeBytes < 2048000)
             {
-                error1 = 0;
+                enoughSpace = 0;
                 showdialogue_memory();
                 if (SaveChange == 1)
                     File.Delete(chm + npage);
@@ -1898,7 +1898,7 @@ namespace vsnotepad
                                 SaveDataInfo();
                                 PageChange(xnpage[CurrentPage]);
 
-                                error1 = 1;
+                                enoughSpace = 1;
                                 CurrentPage = CurrentPage + 1;
                                 // CurrentPage is raised only to test whether this tap adds a page.
                                 // It is then lowered so the save goes to the current page's file.
@@ -1917,9 +1917,9 @@ namespace vsnotepad
                                 }
                                 // Example: on page 3 of 3, the tap makes page 4, sets TotalPage to
                                 // 4, binds the lowest free file through checkpage, then loads it.
-                                // If SavePage2 found too little space, error1 is 0 and the page
+                                // If SavePage2 found too little space, enoughSpace is 0 and the page
                                 // does not move.
-                                if (error1 == 1)
+                                if (enoughSpace == 1)
                                 {
 
                                     CurrentPage = CurrentPage + 1;
@@ -2040,11 +2040,11 @@ namespace vsnotepad
                         dropover = true;
                         if (mouseoff == true)
                         {
-                            // This runs a nested frame loop until Yes or No is tapped. ReturnBool
-                            // carries the answer.
+                            // This runs a nested frame loop until Yes or No is tapped.
+                            // DeleteConfirmed carries the answer.
                             showdialogue_delete();
 
-                            if (ReturnBool)
+                            if (DeleteConfirmed)
                             {
                                 // info.vsd is written before the change. The new page table
                                 // reaches disk at the next page turn or at exit.
@@ -2347,10 +2347,10 @@ namespace vsnotepad
                         y2 = y3 + 143;
                         if (mx >= x1 && mx <= x2 && my >= y1 && my <= y2)
                         {
-                            // jumper makes line and circleSym8 return at once, so strokes and
-                            // shapes are not painted under the calculator. It is cleared at the
-                            // end of the frame.
-                            jumper = 1;
+                            // overCalculator makes line and circleSym8 return at once, so strokes
+                            // and shapes are not painted under the calculator. It is cleared at
+                            // the end of the frame.
+                            overCalculator = 1;
                         }
                         if (mousemove == false)
                         {
@@ -2369,7 +2369,7 @@ namespace vsnotepad
                             {
 
                                 CalcTouchOver = true;
-                                jumper = 1;
+                                overCalculator = 1;
 
                             }
                             else
@@ -2751,7 +2751,7 @@ namespace vsnotepad
                         mx2 = mx;
                         my2 = my;
                     }
-                    jumper = 0;
+                    overCalculator = 0;
                 }
             endOfFrame:
                 if (mousedown == true)
