@@ -200,7 +200,7 @@ namespace vsnotepad
         int overCalculator = 0;
         int showfps = 0;
         /// <summary>
-        /// The name of the current page's file. PageChange sets it before every save, load or
+        /// The name of the current page's file. SetPageFile sets it before every save, load or
         /// delete.
         /// </summary>
         string npage = "page1.dat";
@@ -866,7 +866,7 @@ namespace vsnotepad
         // 
         //
         //
-        private void PageChange(int page)
+        private void SetPageFile(int page)
         {
             // Maps a number from 0 to 99 to its file name. Any other value leaves npage unchanged.
             switch (page)
@@ -1261,7 +1261,7 @@ namespace vsnotepad
             // A freshly loaded page counts as unchanged, so SavePage will not write it until
             // something is drawn on it.
             SaveChange = 0;
-            PageChange(xnpage[CurrentPage]);
+            SetPageFile(xnpage[CurrentPage]);
             if (File.Exists(chm + npage))
             {
                 VsGraph.VsFreeData(Data[0]);
@@ -1370,7 +1370,7 @@ namespace vsnotepad
              
                 Application.DoEvents();
 
-                Vs2buffer();
+                ShowFrame();
             }
             VsGraph.VsFreeData(Data[50]);
             VsGraph.VsFreeData(Data[51]);
@@ -1445,7 +1445,7 @@ namespace vsnotepad
 
                 Application.DoEvents();
 
-                Vs2buffer();
+                ShowFrame();
             }
 
             VsGraph.VsFreeData(Data[50]);
@@ -1498,7 +1498,7 @@ namespace vsnotepad
                     VsGraph.VsSpriteAlphaChannel(Data[51], 0, 46 - 1);
 
                 Application.DoEvents();
-                Vs2buffer();
+                ShowFrame();
             }
 
             VsGraph.VsFreeData(Data[50]);
@@ -1552,7 +1552,7 @@ namespace vsnotepad
             }
             //
         }
-        private void SavePage2()
+        private void SavePageIfSpace()
         {
             UInt64 FreeBytesAvailable = 0, TotalNumberOfBytes = 0, TotalNumberOfFreeBytes = 0;
             Folders.GetDiskFreeSpaceEx(chm, ref FreeBytesAvailable, ref TotalNumberOfBytes, ref TotalNumberOfFreeBytes);
@@ -1605,7 +1605,7 @@ namespace vsnotepad
             // During the notepad loop, DoEvents is the only place form messages and timers run.
             // Mouse flags, power checks and the frame counter update only here.
             Application.DoEvents();
-            Vs2buffer();
+            ShowFrame();
         }
         //
         // Notepad function
@@ -1758,7 +1758,7 @@ namespace vsnotepad
                 }
             }
             //
-            PageChange(xnpage[CurrentPage]);
+            SetPageFile(xnpage[CurrentPage]);
 
             if (File.Exists(chm + npage))
             {
@@ -1896,18 +1896,18 @@ namespace vsnotepad
                             if (pagenextonetime == 1)
                             {
                                 SaveDataInfo();
-                                PageChange(xnpage[CurrentPage]);
+                                SetPageFile(xnpage[CurrentPage]);
 
                                 enoughSpace = 1;
                                 CurrentPage = CurrentPage + 1;
                                 // CurrentPage is raised only to test whether this tap adds a page.
                                 // It is then lowered so the save goes to the current page's file.
-                                // Adding a page goes through SavePage2 with its free-space check;
-                                // moving to an existing page saves without it.
+                                // Adding a page goes through SavePageIfSpace with its free-space
+                                // check; moving to an existing page saves without it.
                                 if (CurrentPage > TotalPage)
                                 {
                                     CurrentPage = CurrentPage - 1;
-                                    SavePage2();
+                                    SavePageIfSpace();
 
                                 }
                                 else
@@ -1917,8 +1917,8 @@ namespace vsnotepad
                                 }
                                 // Example: on page 3 of 3, the tap makes page 4, sets TotalPage to
                                 // 4, binds the lowest free file through checkpage, then loads it.
-                                // If SavePage2 found too little space, enoughSpace is 0 and the page
-                                // does not move.
+                                // If SavePageIfSpace found too little space, enoughSpace is 0 and
+                                // the page does not move.
                                 if (enoughSpace == 1)
                                 {
 
@@ -1930,7 +1930,7 @@ namespace vsnotepad
                                     }
                                     // When varxx equals this fixed string, the pad is held to
                                     // three pages. Otherwise it is held to 99, the highest number
-                                    // PageChange names.
+                                    // SetPageFile names.
                                     if (varxx == "Ajfapoingzpaour2noufsS")
                                     {
                                         if (TotalPage > 3)
@@ -1993,7 +1993,7 @@ namespace vsnotepad
                             {
                                 SaveDataInfo();
 
-                                PageChange(xnpage[CurrentPage]);
+                                SetPageFile(xnpage[CurrentPage]);
 
                                 SavePage();
                                 CurrentPage = CurrentPage - 1;
@@ -2055,7 +2055,7 @@ namespace vsnotepad
                                 if (delpageonetime == 1)
                                 {
                                     TotalPage = TotalPage - 1;
-                                    PageChange(xnpage[CurrentPage]);
+                                    SetPageFile(xnpage[CurrentPage]);
 
                                     // The current page's file is deleted and its slot freed before
                                     // the map is shifted. With only one page, TotalPage drops to 0
@@ -2795,7 +2795,7 @@ namespace vsnotepad
             }
             // At exit, the current page is saved if changed, info.vsd is written, and the loaded
             // images are freed.
-            PageChange(xnpage[CurrentPage]);
+            SetPageFile(xnpage[CurrentPage]);
             SavePage();
             SaveDataInfo();
             for (t = 0; t < 19; t++)
@@ -3143,7 +3143,7 @@ namespace vsnotepad
             //
 
         }
-        void Vs2buffer()
+        void ShowFrame()
         {
             // The frame is blitted only while the form has focus; otherwise it is drawn but not
             // shown.
