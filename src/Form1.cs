@@ -100,7 +100,7 @@ namespace vsnotepad
         int CalcFlagN = 0;
         int CalcFlagNegative = 0;
         string CalculatorString = "0";
-        string CalculatorString2 = "0";
+        string CalculatorOperand = "0";
         string CalculatorString3 = "0";
         string CalculatorStringScreen = "0";
         int tx = 0, ty = 0;
@@ -2458,7 +2458,7 @@ namespace vsnotepad
                                             // CalcFlag 4.
                                             if ((CalcFlag > 0) && (CalcFlagN == 0))
                                                 Calculator_Result();
-                                            CalculatorString2 = CalculatorString;
+                                            CalculatorOperand = CalculatorString;
                                             CalcFlagN = 1;
                                             CalcFlag = 1;
                                         }
@@ -2467,7 +2467,7 @@ namespace vsnotepad
                                             if (CalculatorString == ".......") { CalcFlagN = 0; CalcFlag = 0; CalcFlagPoint = 0; CalculatorString = "0"; }
                                             if ((CalcFlag > 0) && (CalcFlagN == 0))
                                                 Calculator_Result();
-                                            CalculatorString2 = CalculatorString;
+                                            CalculatorOperand = CalculatorString;
                                             CalcFlagN = 1;
                                             CalcFlag = 2;
                                         }
@@ -2484,7 +2484,7 @@ namespace vsnotepad
                                             {
                                                 if ((CalcFlag > 0) && (CalcFlagN == 0))
                                                     Calculator_Result();
-                                                CalculatorString2 = CalculatorString;
+                                                CalculatorOperand = CalculatorString;
                                                 CalcFlagN = 1;
                                                 CalcFlag = 3;
                                             }
@@ -2508,7 +2508,7 @@ namespace vsnotepad
                                             if (CalculatorString == ".......") { CalcFlagN = 0; CalcFlag = 0; CalcFlagPoint = 0; CalculatorString = "0"; }
                                             if ((CalcFlag > 0) && (CalcFlagN == 0))
                                                 Calculator_Result();
-                                            CalculatorString2 = CalculatorString;
+                                            CalculatorOperand = CalculatorString;
                                             CalcFlagN = 1;
                                             CalcFlag = 4;
                                         }
@@ -2523,7 +2523,7 @@ namespace vsnotepad
                                             // leaves the pending operator in place. Example: 200,
                                             // add, 10, percent gives 20, and equals then gives
                                             // 220.
-                                            CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) * (Convert.ToDouble(CalculatorString, nfi) / 100);
+                                            CalculatorResult = Convert.ToDouble(CalculatorOperand, nfi) * (Convert.ToDouble(CalculatorString, nfi) / 100);
                                             CalculatorString = CalculatorResult.ToString(CalcFormat, nfi);
                                             CalcFlagN = 1;
 
@@ -2542,7 +2542,7 @@ namespace vsnotepad
                                             // CalcFlagN stays 1, so the next digit replaces the
                                             // "0".
                                             CalculatorString = "0";
-                                            CalculatorString2 = "0";
+                                            CalculatorOperand = "0";
                                             CalcFlag = 0;
                                             CalcFlagN = 1;
                                         }
@@ -2836,12 +2836,12 @@ namespace vsnotepad
             switch (CalcFlag)
             {
                 case 1:
-                    CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) + Convert.ToDouble(CalculatorString, nfi);
+                    CalculatorResult = Convert.ToDouble(CalculatorOperand, nfi) + Convert.ToDouble(CalculatorString, nfi);
                     CalculatorString = CalculatorResult.ToString(CalcFormat, nfi);
                     CalcFlagN = 1;
                     break;
                 case 2:
-                    CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) - Convert.ToDouble(CalculatorString, nfi);
+                    CalculatorResult = Convert.ToDouble(CalculatorOperand, nfi) - Convert.ToDouble(CalculatorString, nfi);
                     CalculatorString = CalculatorResult.ToString(CalcFormat, nfi);
                     CalcFlagN = 1;
                     break;
@@ -2854,13 +2854,13 @@ namespace vsnotepad
                     }
                     else
                     {
-                        CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) / Convert.ToDouble(CalculatorString, nfi);
+                        CalculatorResult = Convert.ToDouble(CalculatorOperand, nfi) / Convert.ToDouble(CalculatorString, nfi);
                         CalculatorString = CalculatorResult.ToString(CalcFormat, nfi);
                         CalcFlagN = 1;
                     }
                     break;
                 case 4:
-                    CalculatorResult = Convert.ToDouble(CalculatorString2, nfi) * Convert.ToDouble(CalculatorString, nfi);
+                    CalculatorResult = Convert.ToDouble(CalculatorOperand, nfi) * Convert.ToDouble(CalculatorString, nfi);
                     CalculatorString = CalculatorResult.ToString(CalcFormat, nfi);
                     CalcFlagN = 1;
                     break;
