@@ -381,7 +381,7 @@ namespace vsnotepad
         }
         //
         //
-        // Erase_mem function
+        // EraseX function
         //
         //
         public void EraseX(int xx, int yy)
@@ -618,7 +618,7 @@ namespace vsnotepad
         }
         //
         //
-        // Show_Numbers_Calc function
+        // Calculator_CheckPoint function
         //
         //
         private void Calculator_CheckPoint(string sc)
@@ -818,7 +818,7 @@ namespace vsnotepad
         }
         //
         //
-        // Show_Numbers function
+        // Show_Numbers2 function
         //
         //
         private void Show_Numbers2(long sc, int x, int y)
@@ -1576,7 +1576,7 @@ namespace vsnotepad
         }
         //
         //
-        // Show_Screen2 function
+        // Show_Screen function
         //
         //
         private void Show_Screen()
